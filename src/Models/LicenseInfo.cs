@@ -1,0 +1,18 @@
+namespace ApexPlanner.Workflow.Models
+{
+    /// <summary>
+    /// Counters reported with the proxy response. Only AllUsers is set in the code shown here.
+    /// </summary>
+    public class LicenseInfo
+    {
+        public int LicensedUsers { get; set; }
+
+        public int AllUsers { get; set; }
+
+        public int EnabledUsers { get; set; }
+
+        public int UsersWithPermissions { get; set; }
+
+        public int LicensesNeeded { get; set; }
+    }
+}

@@ -11,8 +11,7 @@ namespace ApexPlanner.Workflow.Entities
     /// </summary>
     public enum apx_configurationState
     {
-        Active = 0,
-        Inactive = 1
+        Active = 0
     }
 
     /// <summary>
@@ -25,13 +24,6 @@ namespace ApexPlanner.Workflow.Entities
 
         public apx_configuration() : base(EntityLogicalName)
         {
-        }
-
-        [AttributeLogicalName("apx_configurationid")]
-        public override Guid Id
-        {
-            get { return base.Id; }
-            set { base.Id = value; }
         }
 
         [AttributeLogicalName("apx_name")]

@@ -26,20 +26,21 @@ namespace ApexPlanner.Workflow
 
         /// <summary>
         /// Starts with code 0, which means success. Each failing check overwrites the code and
-        /// writes the response itself.
+        /// writes the response itself. Run state is per thread: the host runs one cached instance
+        /// on many threads.
         /// </summary>
-        private readonly ResourceProxyResponse _response = new ResourceProxyResponse(0);
+        [ThreadStatic] private static ResourceProxyResponse _response;
 
         [Output("Response")]
         public OutArgument<string> Response { get; set; }
 
-        private ITracingService _tracer;
-        private CodeActivityContext _executionContext;
-        private IWorkflowContext _context;
-        private OrganizationServiceContext _orgContext;
-        private Guid _globalConfigurationId;
-        private License _licenseData;
-        private DateTime _releaseDate;
+        [ThreadStatic] private static ITracingService _tracer;
+        [ThreadStatic] private static CodeActivityContext _executionContext;
+        [ThreadStatic] private static IWorkflowContext _context;
+        [ThreadStatic] private static OrganizationServiceContext _orgContext;
+        [ThreadStatic] private static Guid _globalConfigurationId;
+        [ThreadStatic] private static License _licenseData;
+        [ThreadStatic] private static DateTime _releaseDate;
 
         protected override void Execute(CodeActivityContext executionContext)
         {
@@ -52,6 +53,7 @@ namespace ApexPlanner.Workflow
             _orgContext = new OrganizationServiceContext(service);
 
             _executionContext = executionContext;
+            _response = new ResourceProxyResponse(0);
 
             try
             {

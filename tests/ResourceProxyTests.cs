@@ -1,5 +1,7 @@
 using System;
 using System.Activities;
+using System.Linq;
+using System.Threading.Tasks;
 using ApexPlanner.Workflow;
 using CrmServer;
 using Microsoft.Xrm.Sdk;
@@ -11,6 +13,8 @@ namespace ApexPlanner.Workflow.Tests
     public class ResourceProxyTests
     {
         private static readonly Guid _userId = Guid.NewGuid();
+
+        private static readonly ResourceProxy _proxy = new ResourceProxy();
 
         private static readonly Entity _solution = new Entity("solution", Guid.NewGuid())
         {
@@ -48,7 +52,7 @@ namespace ApexPlanner.Workflow.Tests
             service.EnableProxyTypes(typeof(ResourceProxy).Assembly);
             service.Records.AddRange(records);
 
-            var invoker = new WorkflowInvoker(new ResourceProxy());
+            var invoker = new WorkflowInvoker(_proxy);
             invoker.Extensions.Add(new TracingService());
             invoker.Extensions.Add(new WorkflowContext { UserId = _userId, InitiatingUserId = _userId, OrganizationId = Guid.NewGuid() });
             invoker.Extensions.Add(service);
@@ -77,6 +81,8 @@ namespace ApexPlanner.Workflow.Tests
         public void LicenceCheckGivesCodes5To7()
         {
             Assert.Equal(5, (int)Run(_solution, Configuration(true, " "))["ErrorCode"]);
+            Task.WaitAll(Enumerable.Range(0, 2).Select(n => Task.Factory.StartNew(() => Assert.All(Enumerable.Range(0, 100),
+                i => Assert.Equal(2 + n * 3, (int)Run(_solution, Configuration(n == 1, " "))["ErrorCode"])), TaskCreationOptions.LongRunning)).ToArray());
 
             var untyped = Configuration(true);
             untyped.Attributes.Remove("apx_licensetype");

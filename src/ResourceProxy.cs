@@ -313,8 +313,8 @@ namespace ApexPlanner.Workflow
             var solutionVersion = solution.Version;
             // The third dot-separated version segment must be a six-digit yyMMdd date, otherwise
             // parsing throws.
-            var PlannerReleaseDate = solutionVersion.Split('.')[2];
-            return DateTime.ParseExact(PlannerReleaseDate, @"yyMMdd", System.Globalization.CultureInfo.InvariantCulture);
+            var releaseDate = solutionVersion.Split('.')[2];
+            return DateTime.ParseExact(releaseDate, @"yyMMdd", System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace ApexPlanner.Workflow
     public partial class ResourceProxy : CodeActivity
     {
         /// <summary>
-        /// Planner security role name; it is not referenced in the code shown here.
+        /// Planner security role name; nothing here reads it.
         /// </summary>
         private const string PlannerSecurityRoleName = "Apex Planner User";
         /// <summary>

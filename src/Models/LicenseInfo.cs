@@ -1,7 +1,7 @@
 namespace ApexPlanner.Workflow.Models
 {
     /// <summary>
-    /// Counters reported with the proxy response. Only AllUsers is set in the code shown here.
+    /// Counters reported with the proxy response. EnabledUsers and UsersWithPermissions stay 0.
     /// </summary>
     public class LicenseInfo
     {

@@ -40,7 +40,7 @@ namespace ApexPlanner.Workflow.Entities
                 var optionSet = GetAttributeValue<OptionSetValue>("statecode");
                 if (optionSet != null)
                 {
-                    return (apx_configurationState)Enum.ToObject(typeof(apx_configurationState), optionSet.Value);
+                    return (apx_configurationState)optionSet.Value;
                 }
                 return null;
             }

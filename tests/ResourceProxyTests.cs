@@ -82,7 +82,7 @@ namespace ApexPlanner.Workflow.Tests
         {
             Assert.Equal(5, (int)Run(_solution, Configuration(true, " "))["ErrorCode"]);
             Task.WaitAll(Enumerable.Range(0, 2).Select(n => Task.Factory.StartNew(() => Assert.All(Enumerable.Range(0, 100),
-                i => Assert.Equal(2 + n * 3, (int)Run(_solution, Configuration(n == 1, " "))["ErrorCode"])), TaskCreationOptions.LongRunning)).ToArray());
+                i => Assert.Equal(n == 1 ? 5 : 2, (int)Run(_solution, Configuration(n == 1, " "))["ErrorCode"])), TaskCreationOptions.LongRunning)).ToArray());
 
             var untyped = Configuration(true);
             untyped.Attributes.Remove("apx_licensetype");
